@@ -1,0 +1,8 @@
+using System;
+
+namespace NorreRel.NetcodePatcher
+{
+    [AttributeUsage(AttributeTargets.Module)]
+    class NetcodePatchedAssemblyAttribute : Attribute
+    {}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace __GEN
+{
+	internal class NetworkVariableSerializationHelper
+	{
+		[RuntimeInitializeOnLoadMethod]
+		internal static void InitializeSerialization()
+		{
+		}
+	}
+}
