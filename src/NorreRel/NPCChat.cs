@@ -103,7 +103,7 @@ namespace DrameTec
         public void Respond(int response)
         {
             foreach (TMP_Text t in responseSelect) t.transform.parent.gameObject.SetActive(false);
-            Talk(responses[response]);
+            Talk(responses[response + page * 4]);
         }
 
         public void Page(bool next)
