@@ -74,6 +74,7 @@ namespace DrameTec
             {
                 foreach(NPCChatSaveNode node in NPCManager.savedResponses) node.SaveData();
                 foreach(NPCQuestNode node in NPCManager.quests) node.SaveData();
+                foreach(NPCNode node in NPCManager.saveNPCs) node.SaveData();
             }
             catch
             {
