@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using DrameTec;
 using TMPro;
+using Unity.Netcode;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -27,6 +28,22 @@ static class Host
 	}
 
 	internal static T Node<T>(string name) where T : Object => Sample.LoadAsset<T>("Assets/Example/" + name + ".asset");
+
+	internal static AssetBundle Bundle(string json)
+	{
+		string path = Path.GetTempFileName();
+		File.WriteAllText(path, json);
+		return AssetBundle.LoadFromFile(path);
+	}
+
+	internal static void Hold(string itemName, int value)
+	{
+		Item item = StartOfRound.Instance.allItemsList.itemsList.Find(i => i.itemName == itemName);
+		NetworkObject held = Object.Instantiate(item.spawnPrefab, Vector3.zero, Quaternion.identity).GetComponent<NetworkObject>();
+		held.Spawn();
+		held.GetComponent<GrabbableObject>().SetScrapValue(value);
+		GameNetworkManager.Instance.localPlayerController.GrabObjectClientRpc(true, held);
+	}
 
 	internal static string[] Shown(MonoBehaviour screen) => screen.GetComponentsInChildren<TMP_Text>().Select(text => text.text).ToArray();
 

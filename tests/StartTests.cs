@@ -32,8 +32,7 @@ public class StartTests
 	[Fact]
 	public void RoundStartPutsTheScreensUnderTheHudSpawnsTheManagerAndLoadsSavedNodes()
 	{
-		File.WriteAllText(Path.Combine(Path.GetTempPath(), "sorted"), "{ \"Assets/AQuest.asset\": { \"type\": \"DrameTec.NPCQuestNode\" } }");
-		AssetBundle.LoadFromFile(Path.Combine(Path.GetTempPath(), "sorted")).LoadAsset<NPCQuestNode>("Assets/AQuest.asset");
+		Host.Bundle("{ \"Assets/AQuest.asset\": { \"type\": \"DrameTec.NPCQuestNode\" } }").LoadAsset<NPCQuestNode>("Assets/AQuest.asset");
 		File.Delete(Path.Combine(System.AppContext.BaseDirectory, "Start3"));
 		ES3.Save("Quest", true, "Start3");
 		ES3.Save("Quest.Condition0", (short)2, "Start3");
