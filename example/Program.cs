@@ -30,11 +30,11 @@ for (string line; (line = Console.ReadLine()) != null && line.Trim() != "quit";)
 		switch (words.FirstOrDefault())
 		{
 			case "talk": npc.Welcome(); break;
-			case "respond": NPCChat.Instance.Respond(int.Parse(words[1])); break;
+			case "respond": Click(NPCChat.Instance.responseSelect, NPCChat.Instance.Respond); break;
 			case "page": NPCChat.Instance.Page(Next()); break;
-			case "buy": NPCShop.Instance.Buy(int.Parse(words[1])); break;
-			case "sell": NPCShop.Instance.Sell(int.Parse(words[1])); break;
-			case "trade": NPCShop.Instance.Trade(int.Parse(words[1])); break;
+			case "buy": Click(NPCShop.Instance.buySelect, NPCShop.Instance.Buy); break;
+			case "sell": Click(NPCShop.Instance.sellSelect, NPCShop.Instance.Sell); break;
+			case "trade": Click(NPCShop.Instance.tradeSelect, NPCShop.Instance.Trade); break;
 			case "buypage": NPCShop.Instance.BuyPage(Next()); break;
 			case "sellpage": NPCShop.Instance.SellPage(Next()); break;
 			case "tradepage": NPCShop.Instance.TradePage(Next()); break;
@@ -51,6 +51,15 @@ for (string line; (line = Console.ReadLine()) != null && line.Trim() != "quit";)
 		continue;
 	}
 	Show();
+
+	// The player can only press a button that the screen shows.
+	void Click(TMP_Text[] buttons, Action<int> press)
+	{
+		int button = int.Parse(words[1]);
+		if (button < 0 || button >= buttons.Length || !buttons[button].transform.parent.gameObject.activeInHierarchy)
+			throw new ArgumentException("button " + button + " is not on the screen");
+		press(button);
+	}
 
 	bool Next() => words[1] == "next" || (words[1] == "prev" ? false : throw new FormatException("next or prev"));
 }

@@ -89,9 +89,11 @@ namespace UnityEngine
 				UnityEvent unityEvent = new UnityEvent();
 				foreach (JsonElement call in json.EnumerateArray())
 				{
-					Object target = Reference(call.GetProperty("target").GetString(), typeof(Object), root);
+					Object found = Reference(call.GetProperty("target").GetString(), typeof(Object), root);
 					bool hasArg = call.TryGetProperty("arg", out JsonElement arg);
-					MethodInfo method = target.GetType().GetMethods().First(m => m.Name == call.GetProperty("method").GetString() && m.GetParameters().Length == (hasArg ? 1 : 0));
+					(Object target, MethodInfo method) = (found is GameObject gameObject ? gameObject.components.Prepend<Object>(gameObject) : new[] { found })
+						.SelectMany(t => t.GetType().GetMethods().Select(m => (t, m)))
+						.First(c => c.m.Name == call.GetProperty("method").GetString() && c.m.GetParameters().Length == (hasArg ? 1 : 0));
 					unityEvent.calls.Add((target, method, hasArg ? new[] { Read(arg, method.GetParameters()[0].ParameterType, root) } : null));
 				}
 				return unityEvent;
