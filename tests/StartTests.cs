@@ -45,6 +45,7 @@ public class StartTests
 		Assert.False(NPCChat.Instance.gameObject.activeSelf);
 		Assert.False(NPCShop.Instance.gameObject.activeSelf);
 		Assert.Same(Object.FindObjectOfType<Terminal>(), NPCManager.Instance.terminal);
+		Assert.Single(NetworkManager.Singleton.spawned.Values, spawned => spawned.GetComponent<NPCManager>() != null);
 		Assert.Equal(new[] { "AQuest", "Quest" }, NPCManager.quests.Select(q => q.name));
 		Assert.True(Host.Node<NPCQuestNode>("Quest").claimed);
 		Assert.Equal(2, Host.Node<NPCQuestNode>("Quest").conditions[0].progress);
@@ -53,13 +54,17 @@ public class StartTests
 	[Fact]
 	public void ABrokenSaveEntryIsLoggedAndTheRoundGoesOn()
 	{
+		NPCChatSaveNode broken = Host.Bundle("{ \"Assets/Broken.asset\": { \"type\": \"DrameTec.NPCChatSaveNode\", \"fields\": { \"allResponses\": [\"@Assets/Back.asset\"] } }, " +
+			"\"Assets/Back.asset\": { \"type\": \"DrameTec.NPCChatNode\" } }").LoadAsset<NPCChatSaveNode>("Assets/Broken.asset");
 		File.Delete(Path.Combine(System.AppContext.BaseDirectory, "Start4"));
 		ES3.Save("Welcome", "not a list", "Start4");
+		ES3.Save("Broken", "not a list", "Start4");
 
 		string log = Host.Logged(() => Host.Start("Start4", fresh: false));
 
 		Assert.Contains("[Error  :ObleDor - NPC API] Error while loading NPC chat node data for Welcome. Aborting to prevent save break.", log);
 		Assert.NotNull(NPCManager.Instance);
 		Assert.NotNull(NPCChat.Instance);
+		Assert.Equal(broken.allResponses, broken.responses);
 	}
 }

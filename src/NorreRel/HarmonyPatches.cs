@@ -49,7 +49,7 @@ namespace DrameTec
             GameObject.Instantiate(Plugin.bundle.LoadAsset<GameObject>("Assets/LorrolorNPC/Prefab/UI/NPCChat.prefab"), __instance.HUDContainer.transform);
             GameObject.Instantiate(Plugin.bundle.LoadAsset<GameObject>("Assets/LorrolorNPC/Prefab/UI/NPCShop.prefab"), __instance.HUDContainer.transform);
             foreach (NPCQuestNode node in NPCManager.quests) node.LoadData();
-            if (!GameNetworkManager.Instance.isHostingGame) return;
+            if (!GameNetworkManager.Instance.isHostingGame || NPCManager.Instance != null) return;
 
             GameObject spawner = GameObject.Instantiate(Plugin.bundle.LoadAsset<GameObject>("Assets/LorrolorNPC/Prefab/MMNPCSpawn.prefab"), Vector3.zero, Quaternion.identity);
             spawner.GetComponent<NetworkObject>().Spawn(destroyWithScene: false);

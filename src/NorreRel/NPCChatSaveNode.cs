@@ -24,6 +24,7 @@ namespace DrameTec
 
         internal override void OnEnable()
 		{
+			if (allResponses.Count != 0) responses = new List<NPCChatNode>(allResponses);
 			NPCManager.savedResponses.Add(this);
         }
 
